@@ -1,0 +1,41 @@
+using System;
+using System.Net;
+using System.Diagnostics;
+namespace HotelCMSCron
+{
+	class HotelCMSCron
+	{
+		static void Main(string[] args)
+		{
+            try
+            {
+                WebClient client = new WebClient();
+                WebClient client2 = new WebClient();
+                ProcessStartInfo Proc = new ProcessStartInfo();
+                
+                SincCallerClass.call(SINCUrl.SINUri +
+                    "/weatherDetails/processWeatherForecast", "");
+                Console.WriteLine(SINCUrl.SINUri);
+                SincCallerClass.call(SINCUrl.SINUri +
+                    "/flightDetails/processFlightData", "");
+
+                //To avoid CMD is visible
+                Proc.CreateNoWindow = true;
+                Proc.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                
+                //EPG
+                Proc.FileName = SINCRegistry.readRegsitry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
+                Proc.Arguments = SINCRegistry.readRegsitry();
+                
+                System.Diagnostics.Process.Start(Proc);
+
+                Console.WriteLine("console finish");
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            } 
+		}
+	}
+
+}
