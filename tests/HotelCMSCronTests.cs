@@ -8,15 +8,39 @@ using Xunit;
 
 namespace HotelCMSCron.Tests
 {
-    // Each test starts HotelCMSCron.exe under mono, as the scheduler would, with a Mono registry of its own.
+    // Each test starts HotelCMSCron.exe under mono, as the scheduler would, with a Mono registry of its own,
+    // a stand-in HotelTV install laid by stubs/install.sh and the stand-in SINC server.
     public class HotelCMSCronTests : IDisposable
     {
+        const string Weather = "/weatherDetails/processWeatherForecast";
+        const string Flight = "/flightDetails/processFlightData";
         static readonly string Here = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Stubs = Path.GetFullPath(Path.Combine(Here, "..", "..", "..", "..", "stubs"));
+
         readonly string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        readonly int port = FreePort();
+        Process server;
 
         public void Dispose()
         {
+            if (server != null && !server.HasExited)
+                server.Kill();
             Directory.Delete(temp, true);
+        }
+
+        static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int free = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return free;
+        }
+
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(100);
         }
 
         static Process Start(string file, string arguments, string registry)
@@ -42,6 +66,37 @@ namespace HotelCMSCron.Tests
             return Run("mono", "\"" + Path.Combine(Here, "HotelCMSCron.exe") + "\"", registry);
         }
 
+        // Lays an install at temp/name, registered in the Mono registry temp/name.registry.
+        string Install(string name)
+        {
+            string folder = Path.Combine(temp, name);
+            Run("bash", string.Format("\"{0}\" \"{1}\" https://localhost:{2}", Path.Combine(Stubs, "install.sh"), folder, port), folder + ".registry");
+            return folder;
+        }
+
+        void Serve(string install)
+        {
+            server = Start("python3", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(Stubs, "sinc_server.py"), port,
+                Path.Combine(install, "Server/Apache/conf/ssl")), null);
+            Until(() =>
+            {
+                try { new TcpClient("localhost", port).Close(); return true; }
+                catch (SocketException) { return false; }
+            });
+        }
+
+        // Stops the server and gives the paths that it was called on.
+        string Served()
+        {
+            server.Kill();
+            return server.StandardOutput.ReadToEnd();
+        }
+
+        static string EpgLog(string install)
+        {
+            return Path.Combine(install, "htdocs/data/epgxml/epgConvertor.log");
+        }
+
         [Fact]
         public void WithoutInstallNothingRuns()
         {
@@ -51,6 +106,48 @@ namespace HotelCMSCron.Tests
             Assert.True(registry >= 0, output);
             Assert.True(output.IndexOf("The type initializer for 'HotelCMSCron.SincCallerClass' threw an exception.") > registry, output);
             Assert.DoesNotContain("console finish", output);
+        }
+
+        [Fact]
+        public void OneRunDoesEveryJob()
+        {
+            string install = Install("install");
+            Serve(install);
+
+            string output = Cron(install + ".registry");
+
+            Assert.Contains("proto : https , host : localhost, port : " + port, output);
+            Assert.Contains("console finish", output);
+            Assert.Equal(Weather + "\n" + Flight + "\n", Served());
+            Until(() => File.Exists(EpgLog(install)) && File.ReadAllText(EpgLog(install)) != "");
+            Assert.Equal(install + "\n", File.ReadAllText(EpgLog(install)));
+        }
+
+        [Fact]
+        public void InstallUnderWow6432NodeIsFound()
+        {
+            string install = Install("install");
+            string software = Path.Combine(install + ".registry", "LocalMachine", "software");
+            Directory.CreateDirectory(Path.Combine(software, "wow6432node"));
+            Directory.Move(Path.Combine(software, "quavilor"), Path.Combine(software, "wow6432node", "quavilor"));
+            Serve(install);
+
+            Cron(install + ".registry");
+
+            Assert.StartsWith(Weather + "\n", Served());
+        }
+
+        [Fact]
+        public void ServerOfAnotherCAIsRefused()
+        {
+            string install = Install("install");
+            Serve(Install("other"));
+
+            string output = Cron(install + ".registry");
+
+            Assert.Contains("TrustFailure", output);
+            Assert.DoesNotContain(Flight, Served());
+            Assert.False(File.Exists(EpgLog(install)));
         }
     }
 }
