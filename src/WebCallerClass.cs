@@ -51,7 +51,7 @@ namespace HotelCMSCron
             ch.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
             ch.ChainPolicy.ExtraStore.Add(sinc_ca);
             ch.ChainPolicy.VerificationFlags = X509VerificationFlags.AllowUnknownCertificateAuthority;
-            if (ch.Build((X509Certificate2)cert))
+            if ((policyErrors & SslPolicyErrors.RemoteCertificateNameMismatch) == 0 && ch.Build((X509Certificate2)cert))
             {
                 X509Certificate2 root = ch.ChainElements[ch.ChainElements.Count - 1].Certificate;
                 certificateValid = string.Equals(root.Thumbprint, sinc_ca.Thumbprint, StringComparison.OrdinalIgnoreCase);

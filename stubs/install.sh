@@ -1,9 +1,10 @@
 #!/bin/bash
 # Lays a stand-in HotelTV install at FOLDER whose settings name the SINC server at URL, with a CA and a
-# server certificate for localhost signed by it, and registers the install in Mono's registry
+# server certificate for HOST (localhost if not given) signed by it, and registers the install in Mono's registry
 # (the folder that MONO_REGISTRY_PATH names, else Mono's default).
-# Usage: stubs/install.sh FOLDER URL
+# Usage: stubs/install.sh FOLDER URL [HOST]
 set -euo pipefail
+host=${3:-localhost}
 mkdir -p "$1"
 folder=$(cd "$1" && pwd)
 cp -R "$(dirname "$0")/HotelTV/." "$folder"
@@ -12,7 +13,7 @@ ssl="$folder/Server/Apache/conf/ssl"
 mkdir -p "$ssl"
 openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=hospitalitysolutionCA \
 	-keyout "$ssl/hospitalitysolutionCA.key" -out "$ssl/hospitalitysolutionCA.cer" 2>/dev/null
-openssl req -newkey rsa:2048 -nodes -subj /CN=localhost -addext subjectAltName=DNS:localhost \
+openssl req -newkey rsa:2048 -nodes -subj "/CN=$host" -addext "subjectAltName=DNS:$host" \
 	-keyout "$ssl/server.key" -out "$ssl/server.csr" 2>/dev/null
 openssl x509 -req -in "$ssl/server.csr" -CA "$ssl/hospitalitysolutionCA.cer" -CAkey "$ssl/hospitalitysolutionCA.key" \
 	-CAcreateserial -copy_extensions copy -days 3650 -out "$ssl/server.crt" 2>/dev/null

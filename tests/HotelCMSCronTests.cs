@@ -47,7 +47,11 @@ namespace HotelCMSCron.Tests
         {
             ProcessStartInfo info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
             if (registry != null)
+            {
                 info.EnvironmentVariables["MONO_REGISTRY_PATH"] = registry;
+                // Mono's certificate store of the current user.
+                info.EnvironmentVariables["XDG_CONFIG_HOME"] = registry + ".config";
+            }
             return Process.Start(info);
         }
 
@@ -66,11 +70,11 @@ namespace HotelCMSCron.Tests
             return Run("mono", "\"" + Path.Combine(Here, "HotelCMSCron.exe") + "\"", registry);
         }
 
-        // Lays an install at temp/name, registered in the Mono registry temp/name.registry.
-        string Install(string name)
+        // Lays an install at temp/name, with a server certificate for host, registered in the Mono registry temp/name.registry.
+        string Install(string name, string host = "localhost")
         {
             string folder = Path.Combine(temp, name);
-            Run("bash", string.Format("\"{0}\" \"{1}\" https://localhost:{2}", Path.Combine(Stubs, "install.sh"), folder, port), folder + ".registry");
+            Run("bash", string.Format("\"{0}\" \"{1}\" https://localhost:{2} {3}", Path.Combine(Stubs, "install.sh"), folder, port, host), folder + ".registry");
             return folder;
         }
 
@@ -137,11 +141,15 @@ namespace HotelCMSCron.Tests
             Assert.StartsWith(Weather + "\n", Served());
         }
 
-        [Fact]
-        public void ServerOfAnotherCAIsRefused()
+        [Theory]
+        [InlineData(false, "localhost")] // a certificate for localhost from another CA
+        [InlineData(true, "sinc.invalid")] // a certificate for another host from the install's CA, which the store also trusts
+        public void ServerWithAnotherCertificateIsRefused(bool sameCA, string host)
         {
-            string install = Install("install");
-            Serve(Install("other"));
+            string install = Install("install", host);
+            if (sameCA)
+                Run("cert-sync", "--user \"" + Path.Combine(install, "Server/Apache/conf/ssl/hospitalitysolutionCA.cer") + "\"", install + ".registry");
+            Serve(sameCA ? install : Install("other"));
 
             string output = Cron(install + ".registry");
 
