@@ -25,7 +25,7 @@ namespace HotelCMSCron
                 
                 //EPG
                 Proc.FileName = SINCRegistry.readRegsitry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
-                Proc.Arguments = SINCRegistry.readRegsitry();
+                Proc.Arguments = "\"" + SINCRegistry.readRegsitry() + "\"";
                 
                 System.Diagnostics.Process.Start(Proc);
 

@@ -115,7 +115,7 @@ namespace HotelCMSCron.Tests
         [Fact]
         public void OneRunDoesEveryJob()
         {
-            string install = Install("install");
+            string install = Install("Hotel TV");
             Serve(install);
 
             string output = Cron(install + ".registry");
