@@ -24,8 +24,8 @@ namespace HotelCMSCron
                 Proc.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 
                 //EPG
-                Proc.FileName = SINCRegistry.readRegsitry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
-                Proc.Arguments = "\"" + SINCRegistry.readRegsitry() + "\"";
+                Proc.FileName = SINCRegistry.readRegistry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
+                Proc.Arguments = "\"" + SINCRegistry.readRegistry() + "\"";
                 
                 System.Diagnostics.Process.Start(Proc);
 

@@ -5,7 +5,7 @@ namespace HotelCMSCron
 {
     internal class SINCRegistry
     {
-        internal static string readRegsitry()
+        internal static string readRegistry()
         {
             string regPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Quavilor\HotelTV";
             string value = (string) Microsoft.Win32.Registry.GetValue(regPath, "InstallLocation",null);

@@ -23,7 +23,7 @@ namespace HotelCMSCron
                     infor.RedirectStandardOutput = true;
                     infor.UseShellExecute = false;
                     infor.WindowStyle = ProcessWindowStyle.Hidden;
-                    installLocation = SINCRegistry.readRegsitry();
+                    installLocation = SINCRegistry.readRegistry();
                     infor.FileName = installLocation + @"\Server\PHP5\php";
                     infor.Arguments = string.Format("{0} \"{1}\" \"{2}\"", "-c",
                         installLocation + @"\php.ini",

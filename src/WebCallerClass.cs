@@ -17,7 +17,7 @@ namespace HotelCMSCron
         static SincCallerClass()
 		{
 			ipaddress = Dns.GetHostEntry(Dns.GetHostName()).AddressList.First(f => f.AddressFamily == AddressFamily.InterNetwork).ToString();
-			sinc_ca = new X509Certificate2(SINCRegistry.readRegsitry() + @"/Server/Apache/conf/ssl/hospitalitysolutionCA.cer");
+			sinc_ca = new X509Certificate2(SINCRegistry.readRegistry() + @"/Server/Apache/conf/ssl/hospitalitysolutionCA.cer");
 		}
 		public static void call (string url, string postData)
 		{
