@@ -13,10 +13,10 @@ namespace HotelCMSCron
                 WebClient client2 = new WebClient();
                 ProcessStartInfo Proc = new ProcessStartInfo();
                 
-                SincCallerClass.call(SINCUrl.SINUri +
+                SincCallerClass.call(SINCUrl.SINCUri +
                     "/weatherDetails/processWeatherForecast", "");
-                Console.WriteLine(SINCUrl.SINUri);
-                SincCallerClass.call(SINCUrl.SINUri +
+                Console.WriteLine(SINCUrl.SINCUri);
+                SincCallerClass.call(SINCUrl.SINCUri +
                     "/flightDetails/processFlightData", "");
 
                 //To avoid CMD is visible

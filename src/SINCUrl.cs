@@ -70,7 +70,7 @@ namespace HotelCMSCron
                 Console.WriteLine(string.Format("Error Occurred : {0}", ex.Message));
             }
         }
-        public static string SINUri
+        public static string SINCUri
         {
             get
             {
