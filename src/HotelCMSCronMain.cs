@@ -11,7 +11,7 @@ namespace HotelCMSCron
             {
                 WebClient client = new WebClient();
                 WebClient client2 = new WebClient();
-                ProcessStartInfo Proc = new ProcessStartInfo();
+                ProcessStartInfo startInfo = new ProcessStartInfo();
                 
                 SincCallerClass.call(SINCUrl.SINCUri +
                     "/weatherDetails/processWeatherForecast", "");
@@ -20,14 +20,14 @@ namespace HotelCMSCron
                     "/flightDetails/processFlightData", "");
 
                 //To avoid CMD is visible
-                Proc.CreateNoWindow = true;
-                Proc.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                startInfo.CreateNoWindow = true;
+                startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 
                 //EPG
-                Proc.FileName = SINCRegistry.readRegistry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
-                Proc.Arguments = "\"" + SINCRegistry.readRegistry() + "\"";
+                startInfo.FileName = SINCRegistry.readRegistry() + "\\htdocs\\data\\epgxml\\epgConvertor.bat";
+                startInfo.Arguments = "\"" + SINCRegistry.readRegistry() + "\"";
                 
-                System.Diagnostics.Process.Start(Proc);
+                System.Diagnostics.Process.Start(startInfo);
 
                 Console.WriteLine("console finish");
             }

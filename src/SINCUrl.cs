@@ -17,18 +17,18 @@ namespace HotelCMSCron
                     string output = string.Empty;
                     string error = string.Empty;
 
-                    ProcessStartInfo infor = new ProcessStartInfo();
-                    infor.CreateNoWindow = true;
-                    infor.RedirectStandardError = true;
-                    infor.RedirectStandardOutput = true;
-                    infor.UseShellExecute = false;
-                    infor.WindowStyle = ProcessWindowStyle.Hidden;
+                    ProcessStartInfo startInfo = new ProcessStartInfo();
+                    startInfo.CreateNoWindow = true;
+                    startInfo.RedirectStandardError = true;
+                    startInfo.RedirectStandardOutput = true;
+                    startInfo.UseShellExecute = false;
+                    startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     installLocation = SINCRegistry.readRegistry();
-                    infor.FileName = installLocation + @"\Server\PHP5\php";
-                    infor.Arguments = string.Format("{0} \"{1}\" \"{2}\"", "-c",
+                    startInfo.FileName = installLocation + @"\Server\PHP5\php";
+                    startInfo.Arguments = string.Format("{0} \"{1}\" \"{2}\"", "-c",
                         installLocation + @"\php.ini",
                         installLocation+@"\htdocs\bin\SINCSettings.php");
-                    Process proc = Process.Start(infor);
+                    Process proc = Process.Start(startInfo);
 
                     output = proc.StandardOutput.ReadToEnd();
                     error = proc.StandardError.ReadToEnd();
