@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Diagnostics;
 namespace HotelCMSCron
 {
@@ -9,8 +8,6 @@ namespace HotelCMSCron
 		{
             try
             {
-                WebClient client = new WebClient();
-                WebClient client2 = new WebClient();
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 
                 SincCallerClass.call(SINCUrl.SINCUri +
