@@ -5,12 +5,10 @@ using System.Net.Sockets;
 using System.Net.Security;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using System.Security.Cryptography;
 namespace HotelCMSCron
 {
 	public class SincCallerClass
 	{
-		string url;
 		static string ipaddress;
 
 		static X509Certificate2 sinc_ca;
