@@ -40,8 +40,7 @@ namespace HotelCMSCron
                             if (string.IsNullOrEmpty(output)){
                             }
                             else{
-                                char[] colon = new char[] { ':' };
-                                string[] protoHost = output.Trim().Split(colon);
+                                string[] protoHost = output.Trim().Split(':');
                                 if (protoHost.Length == 3)
                                 {
                                     sincProto = protoHost[0];
@@ -51,13 +50,13 @@ namespace HotelCMSCron
                                 }
                                 else
                                 {
-                                    Console.WriteLine(string.Format("not a valid url", new object[0]));
+                                    Console.WriteLine("not a valid url");
                                 }
                             }
                         }
                         else
                         {
-                            Console.WriteLine(string.Format(error, new object[0]));
+                            Console.WriteLine(string.Format(error));
                         }
                     }
                     else
